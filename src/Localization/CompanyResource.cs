@@ -1,0 +1,3 @@
+namespace QuaviNia.XTime.Company.Localization;
+
+public class CompanyResource;
