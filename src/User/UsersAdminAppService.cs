@@ -19,8 +19,9 @@ public class UsersAdminAppService(
     public async Task<List<OrganizationUnitTreeDto>> GetCurrentUserOrganizationAsync()
     {
         var user = await usersRepository.FindAsync(x => x.Id == CurrentUser.Id).ConfigureAwait(false);
-        var codes = (await userManager.GetOrganizationUnitsAsync(user).ConfigureAwait(false)).Select(x => x.Code).ToList();
-        var units = await organizationUnitRepository.GetListAsync().ConfigureAwait(false);
-        return OrganizationUnitAdminAppService.BuildTree(units.Where(x => codes.Any(x.Code.StartsWith)).ToList());
+        var units = new List<OrganizationUnit>();
+        foreach (var unit in await userManager.GetOrganizationUnitsAsync(user).ConfigureAwait(false))
+            units.AddRange(await organizationUnitRepository.GetAllChildrenWithParentCodeAsync(unit.Code, unit.Id).ConfigureAwait(false));
+        return OrganizationUnitAdminAppService.BuildTree(units.DistinctBy(x => x.Id).OrderBy(x => x.Code).ToList());
     }
 }
