@@ -7,7 +7,7 @@ using Xunit;
 
 namespace QuaviNia.XTime.Company.Tests;
 
-/// <summary>A host per test; bob holds role staff (AbpIdentity.Users), carol no role.</summary>
+/// <summary>A host per test; bob holds role staff (AbpIdentity.Users, ManageUnit), carol no role.</summary>
 public class ApiTests : WebApplicationFactory<Program>
 {
     const string Unit = "api/admin/organization-unit/", Users = "api/company/admin/users/";
@@ -69,6 +69,7 @@ public class ApiTests : WebApplicationFactory<Program>
         var page = await Get($"{Unit}{kind}-page?Id={a}");
         Assert.Equal(1, page.GetProperty("totalCount").GetInt32());
         Assert.Equal("admin", page.GetProperty("items")[0].GetProperty(name).GetString());
+        Assert.Equal(Forbidden, (await As("bob").GetAsync($"{Unit}{kind}-page")).StatusCode);
     }
 
     [Fact]
@@ -108,7 +109,7 @@ public class ApiTests : WebApplicationFactory<Program>
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
-        foreach (var setting in ($"Roles:1:Id={Staff} Roles:1:Name=staff Roles:1:Permissions:0=AbpIdentity.Users Users:1:Id={Bob} " +
+        foreach (var setting in ($"Roles:1:Id={Staff} Roles:1:Name=staff Roles:1:Permissions:0=AbpIdentity.Users Roles:1:Permissions:1=Company.Admin.OrganizationUnits.ManageUnit Users:1:Id={Bob} " +
             $"Users:1:UserName=bob Users:1:Roles:0=staff Users:2:Id={Carol} Users:2:UserName=carol").Split())
             builder.UseSetting("Identity:" + setting.Split('=')[0], setting.Split('=')[1]);
     }

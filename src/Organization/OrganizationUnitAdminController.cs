@@ -114,7 +114,7 @@ public class OrganizationUnitAdminController : ApplicationService
     /// </summary>
     [Route("roles-page")]
     [HttpGet]
-    [Authorize("Company.Admin.OrganizationUnits.ManageUnit")]
+    [Authorize("Company.Admin.OrganizationUnits.ManageRoles")]
     public virtual async Task<PagedResultDto<IdentityRoleDto>> GetRolesAsync(OrganizationRolesPageRequestDto input)
     {
         return await _organizationUnitAdminAppService.GetRolesAsync(input).ConfigureAwait(false);
