@@ -51,13 +51,13 @@ public class UsersAdminController : ApplicationService
     public virtual async Task<List<IdentityUserDto>> GetCurrentManageMembersAsync()
     {
         var currentUser = await _usersRepository.FindAsync(x => x.Id == CurrentUser.Id).ConfigureAwait(false);
-        var unitList1 = await _userManager.GetOrganizationUnitsAsync(currentUser).ConfigureAwait(false);
+        var memberUnitList = await _userManager.GetOrganizationUnitsAsync(currentUser).ConfigureAwait(false);
         // CurrentUser.Id is dereferenced with !, so an anonymous request cannot reach here past
         // the class-level Authorize.
         var roleIdList = (await _identityUserRepository.GetRolesAsync(CurrentUser.Id!.Value))
             .Select(x => x.Id).ToList();
         var unitListAll = await _organizationUnitRepository.GetListAsync();
-        var unitList2 = new List<OrganizationUnit>();
+        var roleUnitList = new List<OrganizationUnit>();
         // One roles query per unit; cost grows with the total unit count.
         foreach (var unit in unitListAll)
         {
@@ -67,13 +67,13 @@ public class UsersAdminController : ApplicationService
             foreach (var roleId in roleIdList)
             {
                 if (unitRoleList.Select(x => x.Id).Contains(roleId))
-                    unitList2.Add(unit);
+                    roleUnitList.Add(unit);
             }
         }
 
-        unitList1.AddRange(unitList2);
+        memberUnitList.AddRange(roleUnitList);
         // Units reached both by membership and by role collapse to one entry by Id.
-        var currentUnitAll = unitList1.DistinctBy(x => x.Id).ToList();
+        var currentUnitAll = memberUnitList.DistinctBy(x => x.Id).ToList();
         var currentSubUnitAll = new List<OrganizationUnit>();
         currentUnitAll.ForEach(unit =>
         {
